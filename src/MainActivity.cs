@@ -350,7 +350,7 @@ namespace FastestInstaDp
         {
             try
             {
-                var url = "https://www.instagram.com/" + userName + "/?__a=1";
+                var url = Utilities.InstagramUrl + userName + "/?__a=1";
                 WebRequest request = null;
                 request = WebRequest.Create(url);
                 // int.MaxValue milliseconds is about 24.8 days, so in practice the request never
@@ -431,8 +431,9 @@ namespace FastestInstaDp
                 lstAllResponse.Reverse();
                 isReversed = !isReversed;
             }
-            Intent i = new Intent(this, typeof(SingleProfileActivity));
-            i.PutExtra("singleAcc", JsonConvert.SerializeObject(lstAllResponse[args.Position]));
+            Intent i = new Intent(this, typeof(SingleImageActivity));
+            i.PutExtra("profileURL", lstAllResponse[args.Position].graphql.User.profile_pic_url);
+            i.PutExtra("username", lstAllResponse[args.Position].graphql.User.username);
             this.StartActivity(i);
             // The result is ignored by the ItemClick lambda.
             return null;

@@ -5,6 +5,127 @@ namespace FastestInstaDp {
     
     public partial class Resource {
         
+        public partial class Id {
+            
+            // aapt resource value: 0x7f080000
+            public const int adView = 2131230720;
+            
+            // aapt resource value: 0x7f080001
+            public const int button_submit = 2131230721;
+            
+            // aapt resource value: 0x7f080002
+            public const int drawer_layout = 2131230722;
+            
+            // aapt resource value: 0x7f080003
+            public const int editText_box = 2131230723;
+            
+            // aapt resource value: 0x7f080004
+            public const int fab = 2131230724;
+            
+            // aapt resource value: 0x7f080005
+            public const int imgDown = 2131230725;
+            
+            // aapt resource value: 0x7f080006
+            public const int imgSearchListPrivateAcc = 2131230726;
+            
+            // aapt resource value: 0x7f080007
+            public const int imgSearchListProfile = 2131230727;
+            
+            // aapt resource value: 0x7f080008
+            public const int imgSearchListVarified = 2131230728;
+            
+            // aapt resource value: 0x7f080009
+            public const int imgSinglePic = 2131230729;
+            
+            // aapt resource value: 0x7f08000a
+            public const int lblDownload = 2131230730;
+            
+            // aapt resource value: 0x7f08000b
+            public const int nav_clear_history = 2131230731;
+            
+            // aapt resource value: 0x7f08000c
+            public const int nav_history = 2131230732;
+            
+            // aapt resource value: 0x7f08000d
+            public const int nav_send = 2131230733;
+            
+            // aapt resource value: 0x7f08000e
+            public const int nav_Source_code = 2131230734;
+            
+            // aapt resource value: 0x7f08000f
+            public const int nav_view = 2131230735;
+            
+            // aapt resource value: 0x7f080010
+            public const int progressBar = 2131230736;
+            
+            // aapt resource value: 0x7f080011
+            public const int recyclerview = 2131230737;
+            
+            // aapt resource value: 0x7f080012
+            public const int toolbar = 2131230738;
+            
+            // aapt resource value: 0x7f080013
+            public const int tvSearchListAcc = 2131230739;
+            
+            // aapt resource value: 0x7f080014
+            public const int tvSearchListName = 2131230740;
+            
+            static Id() {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private Id() {
+            }
+        }
+        
+        public partial class Layout {
+            
+            // aapt resource value: 0x7f0b0000
+            public const int activity_main = 2131427328;
+            
+            // aapt resource value: 0x7f0b0001
+            public const int activity_singleimage = 2131427329;
+            
+            // aapt resource value: 0x7f0b0002
+            public const int search_view_holder = 2131427330;
+            
+            static Layout() {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private Layout() {
+            }
+        }
+        
+        public partial class Menu {
+            
+            // aapt resource value: 0x7f0c0000
+            public const int menu_main = 2131492864;
+            
+            static Menu() {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private Menu() {
+            }
+        }
+        
+        public partial class String {
+            
+            // aapt resource value: 0x7f0d0000
+            public const int navigation_drawer_close = 2131558400;
+            
+            // aapt resource value: 0x7f0d0001
+            public const int navigation_drawer_open = 2131558401;
+            
+            static String() {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private String() {
+            }
+        }
+        
         public partial class Styleable {
             
             static Styleable() {
@@ -1083,6 +1204,204 @@ namespace FastestInstaDp {
             
             private Styleable() {
             }
+            
+            public static int[] ActionBar;
+            
+            public static int[] ActionBarLayout;
+            
+            public static int[] ActionMenuItemView;
+            
+            public static int[] ActionMenuView;
+            
+            public static int[] ActionMode;
+            
+            public static int[] ActivityChooserView;
+            
+            public static int[] AdsAttrs;
+            
+            public static int[] AlertDialog;
+            
+            public static int[] AnimatedStateListDrawableCompat;
+            
+            public static int[] AnimatedStateListDrawableItem;
+            
+            public static int[] AnimatedStateListDrawableTransition;
+            
+            public static int[] AppBarLayout;
+            
+            public static int[] AppBarLayoutStates;
+            
+            public static int[] AppBarLayout_Layout;
+            
+            public static int[] AppCompatImageView;
+            
+            public static int[] AppCompatSeekBar;
+            
+            public static int[] AppCompatTextHelper;
+            
+            public static int[] AppCompatTextView;
+            
+            public static int[] AppCompatTheme;
+            
+            public static int[] Badge;
+            
+            public static int[] BottomAppBar;
+            
+            public static int[] BottomNavigationView;
+            
+            public static int[] BottomSheetBehavior_Layout;
+            
+            public static int[] ButtonBarLayout;
+            
+            public static int[] CardView;
+            
+            public static int[] Chip;
+            
+            public static int[] ChipGroup;
+            
+            public static int[] CollapsingToolbarLayout;
+            
+            public static int[] CollapsingToolbarLayout_Layout;
+            
+            public static int[] ColorStateListItem;
+            
+            public static int[] CompoundButton;
+            
+            public static int[] CoordinatorLayout;
+            
+            public static int[] CoordinatorLayout_Layout;
+            
+            public static int[] DrawerArrowToggle;
+            
+            public static int[] DrawerLayout;
+            
+            public static int[] ExtendedFloatingActionButton;
+            
+            public static int[] ExtendedFloatingActionButton_Behavior_Layout;
+            
+            public static int[] FloatingActionButton;
+            
+            public static int[] FloatingActionButton_Behavior_Layout;
+            
+            public static int[] FlowLayout;
+            
+            public static int[] FontFamily;
+            
+            public static int[] FontFamilyFont;
+            
+            public static int[] ForegroundLinearLayout;
+            
+            public static int[] Fragment;
+            
+            public static int[] FragmentContainerView;
+            
+            public static int[] GradientColor;
+            
+            public static int[] GradientColorItem;
+            
+            public static int[] Insets;
+            
+            public static int[] LinearLayoutCompat;
+            
+            public static int[] LinearLayoutCompat_Layout;
+            
+            public static int[] ListPopupWindow;
+            
+            public static int[] MaterialAlertDialog;
+            
+            public static int[] MaterialAlertDialogTheme;
+            
+            public static int[] MaterialAutoCompleteTextView;
+            
+            public static int[] MaterialButton;
+            
+            public static int[] MaterialButtonToggleGroup;
+            
+            public static int[] MaterialCalendar;
+            
+            public static int[] MaterialCalendarItem;
+            
+            public static int[] MaterialCardView;
+            
+            public static int[] MaterialCheckBox;
+            
+            public static int[] MaterialRadioButton;
+            
+            public static int[] MaterialShape;
+            
+            public static int[] MaterialTextAppearance;
+            
+            public static int[] MaterialTextView;
+            
+            public static int[] MenuGroup;
+            
+            public static int[] MenuItem;
+            
+            public static int[] MenuView;
+            
+            public static int[] NavigationView;
+            
+            public static int[] PopupWindow;
+            
+            public static int[] PopupWindowBackgroundState;
+            
+            public static int[] RangeSlider;
+            
+            public static int[] RecycleListView;
+            
+            public static int[] RecyclerView;
+            
+            public static int[] ScrimInsetsFrameLayout;
+            
+            public static int[] ScrollingViewBehavior_Layout;
+            
+            public static int[] SearchView;
+            
+            public static int[] ShapeableImageView;
+            
+            public static int[] ShapeAppearance;
+            
+            public static int[] Slider;
+            
+            public static int[] Snackbar;
+            
+            public static int[] SnackbarLayout;
+            
+            public static int[] Spinner;
+            
+            public static int[] StateListDrawable;
+            
+            public static int[] StateListDrawableItem;
+            
+            public static int[] SwipeRefreshLayout;
+            
+            public static int[] SwitchCompat;
+            
+            public static int[] SwitchMaterial;
+            
+            public static int[] TabItem;
+            
+            public static int[] TabLayout;
+            
+            public static int[] TextAppearance;
+            
+            public static int[] TextInputEditText;
+            
+            public static int[] TextInputLayout;
+            
+            public static int[] ThemeEnforcement;
+            
+            public static int[] Toolbar;
+            
+            public static int[] Tooltip;
+            
+            public static int[] View;
+            
+            public static int[] ViewBackgroundHelper;
+            
+            public static int[] ViewPager2;
+            
+            public static int[] ViewStubCompat;
         }
         
         public partial class Xml {
