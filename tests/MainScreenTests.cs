@@ -40,8 +40,7 @@ namespace FastestInstaDp.Tests
         {
             using var phone = new Phone();
             phone.Do("type editText_box https://www.instagram.com/sunny.trails/?hl=en", "enter editText_box");
-            Assert.Contains("row 0: imgSearchListProfile ImageView image=", phone.Do("screen"));
-            Assert.Contains("\"sunny.trails\"", phone.Do("screen"));
+            Assert.Matches("row 0: imgSearchListProfile ImageView image=.* \"sunny.trails\"", phone.Do("screen"));
         }
 
         [Fact]

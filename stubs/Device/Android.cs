@@ -231,7 +231,7 @@ namespace Android.Views
 
     public class KeyEvent
     {
-        public KeyEvent(KeyEventActions action) => Action = action;
+        internal KeyEvent(KeyEventActions action) => Action = action;
 
         public KeyEventActions Action { get; }
     }
@@ -300,7 +300,7 @@ namespace Android.Views
 
         public class KeyEventArgs : EventArgs
         {
-            public KeyEventArgs(KeyEvent e, Keycode keyCode)
+            internal KeyEventArgs(KeyEvent e, Keycode keyCode)
             {
                 Event = e;
                 KeyCode = keyCode;

@@ -134,7 +134,7 @@ namespace Xamarin.Essentials
 
     public readonly struct DisplayInfo
     {
-        public DisplayInfo(double width) => Width = width;
+        internal DisplayInfo(double width) => Width = width;
 
         public double Width { get; }
     }
