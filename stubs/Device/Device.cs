@@ -75,8 +75,9 @@ namespace Stubs
                     ((TextView)Find(top, target[0])).Text = target.Length > 1 ? target[1] : "";
                     break;
                 case "enter":
-                    Find(top, rest).Key(KeyEventActions.Down, Keycode.Enter);
-                    Find(top, rest).Key(KeyEventActions.Up, Keycode.Enter);
+                    var box = Find(top, rest);
+                    box.Key(KeyEventActions.Down, Keycode.Enter);
+                    box.Key(KeyEventActions.Up, Keycode.Enter);
                     break;
                 case "click":
                     Tap(Find(top, rest));
