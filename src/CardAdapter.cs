@@ -44,7 +44,7 @@ namespace FastestInstaDp
         public override void OnBindViewHolder(RecyclerView.ViewHolder viewHolder, int position)
         {
             // Any exception while binding, such as a null graphql or User, is swallowed and the
-            // row keeps its earlier content.
+            // row is left blank, so a reused row does not show the earlier account.
             try
             {
                 var imgURL = lstResponse[position].graphql.User.profile_pic_url;
@@ -57,10 +57,18 @@ namespace FastestInstaDp
                 {
                     holder.PrivateAcc.Visibility = ViewStates.Visible;
                 }
+                else
+                {
+                    holder.PrivateAcc.Visibility = ViewStates.Gone;
+                }
 
                 if (lstResponse[position].graphql.User.is_verified)
                 {
                     holder.VarifiedAcc.Visibility = ViewStates.Visible;
+                }
+                else
+                {
+                    holder.VarifiedAcc.Visibility = ViewStates.Gone;
                 }
 
                 holder.Username.Text = lstResponse[position].graphql.User.username;
@@ -69,7 +77,12 @@ namespace FastestInstaDp
             }
             catch (Exception)
             {
-
+                var holder = viewHolder as CardAdapterViewHolder;
+                holder.Thumb.SetImageDrawable(null);
+                holder.PrivateAcc.Visibility = ViewStates.Gone;
+                holder.VarifiedAcc.Visibility = ViewStates.Gone;
+                holder.Username.Text = "";
+                holder.Fullname.Text = "";
             }
         }
 

@@ -316,7 +316,6 @@ namespace FastestInstaDp
                     PrintMessage("Please Insert UserId OR User's URL", ToastLength.Short);
                     return;
                 }
-                HandleDuplicateUserName(userId);
                 progressBar.Visibility = ViewStates.Visible;
                 await GetDataByUserName(userId);
                 progressBar.Visibility = ViewStates.Invisible;
@@ -324,10 +323,12 @@ namespace FastestInstaDp
             catch (WebException e)
             {
                 textBox.Text = "";
+                PrintMessage(e.Message, ToastLength.Short);
             }
             catch (Exception e1)
             {
                 textBox.Text = "";
+                PrintMessage(e1.Message, ToastLength.Short);
             }
         }
         private void HandleDuplicateUserName(string userTextvalue)
@@ -373,6 +374,8 @@ namespace FastestInstaDp
                 StreamReader reader = new StreamReader(posts, System.Text.Encoding.UTF8);
                 string finalResult = reader.ReadToEnd();
                 InstagramResponse instaResponse = JsonConvert.DeserializeObject<InstagramResponse>(finalResult);
+                // Only a found account replaces its earlier entry, so a failed search keeps it.
+                HandleDuplicateUserName(userName);
                 lstHistory.Add(instaResponse);
                 // To append at the end, first restore oldest-first order, then add, then reverse
                 // back. For example, [C,B,A] becomes [A,B,C], then [A,B,C,D], then [D,C,B,A].

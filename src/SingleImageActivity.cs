@@ -79,16 +79,6 @@ namespace FastestInstaDp
                 string filePath = Path.Combine(Android.OS.Environment.ExternalStorageDirectory.AbsolutePath
                     , "Pictures/InstaDp", username + ".jpg");
                 
-                if (!Directory.Exists(Path.Combine(Android.OS.Environment.ExternalStorageDirectory.AbsolutePath, "Pictures")))
-                {
-                    Directory.CreateDirectory(Path.Combine(Android.OS.Environment.ExternalStorageDirectory.Path, "Pictures"));
-                }
-
-                if (!Directory.Exists(Path.Combine(Android.OS.Environment.ExternalStorageDirectory.AbsolutePath, "Pictures/InstaDp")))
-                {
-                    Directory.CreateDirectory(Path.Combine(Android.OS.Environment.ExternalStorageDirectory.Path, "Pictures/InstaDp"));
-                }
-                
                 var status = await CrossPermissions.Current.CheckPermissionStatusAsync<StoragePermission>();
 
                 if (status != Permission.Granted)
@@ -102,6 +92,16 @@ namespace FastestInstaDp
                     }
                 }
 
+                if (!Directory.Exists(Path.Combine(Android.OS.Environment.ExternalStorageDirectory.AbsolutePath, "Pictures")))
+                {
+                    Directory.CreateDirectory(Path.Combine(Android.OS.Environment.ExternalStorageDirectory.Path, "Pictures"));
+                }
+
+                if (!Directory.Exists(Path.Combine(Android.OS.Environment.ExternalStorageDirectory.AbsolutePath, "Pictures/InstaDp")))
+                {
+                    Directory.CreateDirectory(Path.Combine(Android.OS.Environment.ExternalStorageDirectory.Path, "Pictures/InstaDp"));
+                }
+                
                 int index = 0;
                 // Picks the first free name, so if "name.jpg" and "name_1.jpg" already exist, the
                 // image is saved as "name_2.jpg" and earlier saves are never overwritten.
@@ -111,14 +111,14 @@ namespace FastestInstaDp
                             "Pictures/InstaDp", username + "_" + ++index + ".jpg");
                 }
 
-                Java.IO.FileOutputStream fs = new Java.IO.FileOutputStream(filePath);
+                using Java.IO.FileOutputStream fs = new Java.IO.FileOutputStream(filePath);
                 fs.Write(bytes, 0, bytes.Length);
                 fs.Flush();
                 fs.Close();
 
                 // Tell the media scanner about the new file so that it is
                 // immediately available to the user.
-                MediaScannerConnection.ScanFile(this, new string[] { Path.Combine(Android.OS.Environment.ExternalStorageDirectory.AbsolutePath, "Pictures/InstaDp") }, null, null);
+                MediaScannerConnection.ScanFile(this, new string[] { filePath }, null, null);
 
                 PrintMessage("Image Saved to Gallery", ToastLength.Long);
 

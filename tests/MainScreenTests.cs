@@ -98,6 +98,8 @@ namespace FastestInstaDp.Tests
             Assert.Equal("toast: No Privious History Found\n", phone.Do("drawer", "nav nav_history"));
             phone.Search("jane.doe");
             phone.Search("city.news");
+            phone.Instagram.Dispose();
+            Assert.Equal("toast: User Not Found\n", phone.Search("jane.doe"));
             phone.Restart();
             phone.Do("drawer", "nav nav_history");
             var screen = phone.Do("screen");

@@ -31,10 +31,10 @@ namespace FastestInstaDp.Tests
         {
             using var phone = OpenSecondRow();
             phone.Do("row 0");
-            Assert.Equal("toast: Image Saved to Gallery\n", phone.Do("click imgDown"));
-            Assert.Equal("toast: Image Saved to Gallery\n", phone.Do("click imgDown"));
-            var served = await new HttpClient().GetByteArrayAsync(phone.Instagram.Url + "city.news/picture.jpg");
             var folder = Path.Combine(phone.Storage, "Pictures", "InstaDp");
+            Assert.Equal($"scan: {folder}/city.news.jpg\ntoast: Image Saved to Gallery\n", phone.Do("click imgDown"));
+            Assert.Equal($"scan: {folder}/city.news_1.jpg\ntoast: Image Saved to Gallery\n", phone.Do("click imgDown"));
+            var served = await new HttpClient().GetByteArrayAsync(phone.Instagram.Url + "city.news/picture.jpg");
             Assert.Equal(served, File.ReadAllBytes(Path.Combine(folder, "city.news.jpg")));
             Assert.Equal(served, File.ReadAllBytes(Path.Combine(folder, "city.news_1.jpg")));
             Assert.Equal(2, Directory.GetFiles(folder).Length);
@@ -47,7 +47,7 @@ namespace FastestInstaDp.Tests
             using var phone = OpenSecondRow();
             phone.Do("row 0", "deny storage");
             Assert.Equal("toast: Requires Storage Permission\n", phone.Do("click imgDown"));
-            Assert.Empty(Directory.GetFiles(Path.Combine(phone.Storage, "Pictures", "InstaDp")));
+            Assert.False(Directory.Exists(Path.Combine(phone.Storage, "Pictures")));
             phone.Instagram.Dispose();
             Assert.Equal("toast: Download Failed.\n", phone.Do("allow storage", "click imgDown"));
         }

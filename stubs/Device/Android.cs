@@ -1,5 +1,5 @@
 // Stand-in for the Android platform (Android.App, .Content, .Content.PM, .OS, .Runtime, .Views,
-// .Widget, .Net, .Media, Android.Manifest, Java.IO): only the members that the app calls, run by
+// .Graphics.Drawables, .Widget, .Net, .Media, Android.Manifest, Java.IO): only the members that the app calls, run by
 // the stand-in device of Device.cs. Nothing is drawn or measured.
 using System;
 using System.Collections.Generic;
@@ -326,6 +326,13 @@ namespace Android.Views
     }
 }
 
+namespace Android.Graphics.Drawables
+{
+    public class Drawable
+    {
+    }
+}
+
 namespace Android.Widget
 {
     public enum ToastLength
@@ -366,6 +373,13 @@ namespace Android.Widget
         public ImageView(Context context) : base(context)
         {
         }
+
+        // only the empty picture is ever set, which clears what the loader put in
+        public void SetImageDrawable(Android.Graphics.Drawables.Drawable drawable)
+        {
+            ImageUrl = null;
+            ImageBytes = null;
+        }
     }
 
     public class ProgressBar : View
@@ -405,9 +419,10 @@ namespace Android.Media
 {
     public class MediaScannerConnection
     {
-        // nothing on this device keeps a media index, so there is nothing to tell
+        // the device keeps no media index; it prints what it is told to add
         public static void ScanFile(Context context, string[] paths, string[] mimeTypes, IOnScanCompletedListener callback)
         {
+            Device.Current.Print("scan: " + string.Join(" ", paths));
         }
 
         public interface IOnScanCompletedListener
@@ -426,7 +441,7 @@ namespace Java.IO
         public string AbsolutePath => System.IO.Path.GetFullPath(Path);
     }
 
-    public class FileOutputStream
+    public class FileOutputStream : IDisposable
     {
         readonly System.IO.FileStream stream;
 
@@ -437,5 +452,7 @@ namespace Java.IO
         public void Flush() => stream.Flush();
 
         public void Close() => stream.Close();
+
+        public void Dispose() => stream.Dispose();
     }
 }
