@@ -1,6 +1,6 @@
 // Stand-in for the Android platform (Android.App, .Content, .Content.PM, .OS, .Runtime, .Views,
-// .Graphics.Drawables, .Widget, .Net, .Media, Android.Manifest, Java.IO): only the members that the app calls, run by
-// the stand-in device of Device.cs. Nothing is drawn or measured.
+// .Graphics.Drawables, .Widget, .Net, .Media, Android.Manifest, Java.IO): only the members that
+// the app calls, run by the stand-in device of Device.cs. Nothing is drawn or measured.
 using System;
 using System.Collections.Generic;
 using System.Linq;
