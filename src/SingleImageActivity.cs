@@ -11,7 +11,6 @@ using Plugin.Permissions;
 using Plugin.Permissions.Abstractions;
 using FFImageLoading;
 using Xamarin.Essentials;
-using Permission = Plugin.Permissions.Abstractions.PermissionStatus;
 using PermissionStatus = Plugin.Permissions.Abstractions.PermissionStatus;
 using static FastestInstaDp.Class.Utilities;
 
@@ -39,17 +38,17 @@ namespace FastestInstaDp
             username = Intent.GetStringExtra("username");
 
             imgSinglePic = FindViewById<ImageView>(Resource.Id.imgSinglePic);
-            imgDown = (ImageView)FindViewById(Resource.Id.imgDown);
+            imgDown = FindViewById<ImageView>(Resource.Id.imgDown);
             // Must run after the extras are read, since it loads from profileURL.
             DisplayImage();
 
-            imgDown.Click += (e, x) =>
+            imgDown.Click += (sender, e) =>
             {
                 DownloadImage();
             };
 
             // The click handler reads this only on a tap, which comes after OnCreate has finished.
-            lblDownload = (TextView)FindViewById(Resource.Id.lblDownload);
+            lblDownload = FindViewById<TextView>(Resource.Id.lblDownload);
         }
 
         private void DisplayImage()
@@ -81,11 +80,11 @@ namespace FastestInstaDp
                 
                 var status = await CrossPermissions.Current.CheckPermissionStatusAsync<StoragePermission>();
 
-                if (status != Permission.Granted)
+                if (status != PermissionStatus.Granted)
                 {
                     var execute = await CrossPermissions.Current.RequestPermissionAsync<StoragePermission>();
                     // Only an explicit Denied result stops the save here.
-                    if (execute == Permission.Denied)
+                    if (execute == PermissionStatus.Denied)
                     {
                         PrintMessage("Requires Storage Permission", ToastLength.Long);                        
                         return;
@@ -121,10 +120,6 @@ namespace FastestInstaDp
                 MediaScannerConnection.ScanFile(this, new string[] { filePath }, null, null);
 
                 PrintMessage("Image Saved to Gallery", ToastLength.Long);
-
-                bytes = null;
-                filePath = null;
-
             }
             catch (Exception)
             {
