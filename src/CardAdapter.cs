@@ -30,9 +30,8 @@ namespace FastestInstaDp
 
         public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)
         {
-            View itemView = null;
             // attachToRoot is false because RecyclerView adds the row to the parent itself.
-            itemView = LayoutInflater.From(parent.Context).Inflate(Resource.Layout.search_view_holder, parent, false);
+            View itemView = LayoutInflater.From(parent.Context).Inflate(Resource.Layout.search_view_holder, parent, false);
 
             // The holder receives OnClick and OnLongClick once, so every rebinding of a recycled
             // row reuses the same handlers.

@@ -352,14 +352,12 @@ namespace FastestInstaDp
             try
             {
                 var url = Utilities.InstagramUrl + userName + "/?__a=1";
-                WebRequest request = null;
-                request = WebRequest.Create(url);
+                WebRequest request = WebRequest.Create(url);
                 // int.MaxValue milliseconds is about 24.8 days, so in practice the request never
                 // times out.
                 request.Timeout = int.MaxValue;
                 request.Method = "GET";
-                WebResponse res = null;
-                res = await request.GetResponseAsync();
+                WebResponse res = await request.GetResponseAsync();
                 if (res is null)
                 {
                     throw new Exception("No Such User Found !");
