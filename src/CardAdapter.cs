@@ -42,13 +42,12 @@ namespace FastestInstaDp
        
         public override void OnBindViewHolder(RecyclerView.ViewHolder viewHolder, int position)
         {
+            var holder = viewHolder as CardAdapterViewHolder;
             // Any exception while binding, such as a null graphql or User, is swallowed and the
             // row is left blank, so a reused row does not show the earlier account.
             try
             {
                 var imgURL = lstResponse[position].graphql.User.profile_pic_url;
-
-                var holder = viewHolder as CardAdapterViewHolder;
 
                 GetImages(imgURL, holder.Thumb);
 
@@ -76,7 +75,6 @@ namespace FastestInstaDp
             }
             catch (Exception)
             {
-                var holder = viewHolder as CardAdapterViewHolder;
                 holder.Thumb.SetImageDrawable(null);
                 holder.PrivateAcc.Visibility = ViewStates.Gone;
                 holder.VarifiedAcc.Visibility = ViewStates.Gone;
